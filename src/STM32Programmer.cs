@@ -34,6 +34,9 @@ class HexEntry
 
 }
 
+public delegate void FirmwareProgressEventHandler(int progress);
+public delegate void FirmwareStatusEventHandler(string status);
+
 class STM32Programmer : SerialPort
 {
     // events for sending data back and forth
