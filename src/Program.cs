@@ -15,8 +15,12 @@ namespace ElmeRio
             {
                 return RunGraph(args[1], args[2]);
             }
+            if ((args.Length == 3) && (args[0] == "program"))
+            {
+                return RunProgrammer(args[1], args[2]);
+            }
 
-            Console.WriteLine("usage: ElmeRio.exe graph <definition.xml> <port>");
+            Console.WriteLine("usage: ElmeRio.exe graph <definition.xml> <port> | program <firmware.hex> <port>");
             return 2;
         }
 
@@ -62,6 +66,57 @@ namespace ElmeRio
             dialog.SetFirmwarmwareReference(firmware);
             Application.Run(dialog);
             return 0;
+        }
+
+        //####### Program ####
+        // Flashes a hex file into the board's STM32 through its serial bootloader, with a progress
+        // window. Returns 0, or the programmer's code (listed in OpenPort's comment).
+        static int RunProgrammer(string hex_path, string port_name)
+        {
+            STM32Programmer programmer = new STM32Programmer();
+            ProgressView view = new ProgressView();
+            Thread worker;
+            bool done = false;
+            int status;
+
+            programmer.OnStatusChange += (text) =>
+            {
+                Console.WriteLine(text);
+                if (view.IsHandleCreated)
+                {
+                    view.Invoke((Action)(() => view.Text = text));
+                }
+            };
+
+            status = programmer.OpenPort(port_name, 115200);
+            if (status == 1)
+            {
+                status = programmer.LoadFirmware(hex_path);
+            }
+            if (status != 1)
+            {
+                Console.WriteLine("failed with code " + status);
+                return status;
+            }
+
+            view.SetMaximum(100);
+            programmer.OnProgressUpdate += (progress) => view.Invoke((Action)(() => view.SetProgress(progress)));
+            // The window closes itself at 100, but stays until the programming thread is done,
+            // so that the thread's last events still reach it.
+            view.FormClosing += (sender, e) => e.Cancel = !done;
+            worker = new Thread(() =>
+            {
+                status = programmer.ProgramDevice();
+                if (status != 1)
+                {
+                    Console.WriteLine("failed with code " + status);
+                }
+                view.Invoke((Action)(() => { done = true; view.Close(); }));
+            });
+            view.Shown += (sender, e) => worker.Start();
+
+            Application.Run(view);
+            return (status == 1) ? 0 : status;
         }
 
         //####### ReadPackets ####
