@@ -93,30 +93,28 @@ namespace ElmeRio
             {
                 status = programmer.LoadFirmware(hex_path);
             }
+            if (status == 1)
+            {
+                view.SetMaximum(100);
+                programmer.OnProgressUpdate += (progress) => view.Invoke((Action)(() => view.SetProgress(progress)));
+                // The window closes itself at 100, but stays until the programming thread is done,
+                // so that the thread's last events still reach it.
+                view.FormClosing += (sender, e) => e.Cancel = !done;
+                worker = new Thread(() =>
+                {
+                    status = programmer.ProgramDevice();
+                    view.Invoke((Action)(() => { done = true; view.Close(); }));
+                });
+                view.Shown += (sender, e) => worker.Start();
+                Application.Run(view);
+            }
+
             if (status != 1)
             {
                 Console.WriteLine("failed with code " + status);
                 return status;
             }
-
-            view.SetMaximum(100);
-            programmer.OnProgressUpdate += (progress) => view.Invoke((Action)(() => view.SetProgress(progress)));
-            // The window closes itself at 100, but stays until the programming thread is done,
-            // so that the thread's last events still reach it.
-            view.FormClosing += (sender, e) => e.Cancel = !done;
-            worker = new Thread(() =>
-            {
-                status = programmer.ProgramDevice();
-                if (status != 1)
-                {
-                    Console.WriteLine("failed with code " + status);
-                }
-                view.Invoke((Action)(() => { done = true; view.Close(); }));
-            });
-            view.Shown += (sender, e) => worker.Start();
-
-            Application.Run(view);
-            return (status == 1) ? 0 : status;
+            return 0;
         }
 
         //####### ReadPackets ####

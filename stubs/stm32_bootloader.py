@@ -35,28 +35,6 @@ def xor(data):
     return result
 
 
-def read_address():
-    # the address as 4 bytes, high first, and their XOR; None after a NACK
-    data = read(5)
-    if xor(data[:4]) != data[4]:
-        send(NACK)
-        return None
-    send(ACK)
-    return int.from_bytes(data[:4], "big")
-
-
-def print_runs():
-    start = None
-    for address in sorted(memory):
-        if start is None or address != end:
-            if start is not None:
-                print("0x%08X %d" % (start, end - start))
-            start = address
-        end = address + 1
-    if start is not None:
-        print("0x%08X %d" % (start, end - start))
-
-
 while True:
     command = read(1)[0]
     if command == 0x7F:
@@ -78,10 +56,15 @@ while True:
             continue
         memory.clear()
         send(ACK)
-    elif command == 0x31:
-        address = read_address()
-        if address is None:
-            continue
+        continue
+    # Write, Read and Go take an address next: 4 bytes, high first, and their XOR
+    data = read(5)
+    if xor(data[:4]) != data[4]:
+        send(NACK)
+        continue
+    send(ACK)
+    address = int.from_bytes(data[:4], "big")
+    if command == 0x31:
         count = read(1)
         data = read(count[0] + 1)
         if xor(count + data) != read(1)[0]:
@@ -91,18 +74,19 @@ while True:
             memory[address + offset] = value
         send(ACK)
     elif command == 0x11:
-        address = read_address()
-        if address is None:
-            continue
         count = read(2)
         if count[0] ^ count[1] != 0xFF:
             send(NACK)
             continue
         send(ACK, *[memory.get(address + offset, 0xFF) for offset in range(count[0] + 1)])
     else:
-        address = read_address()
-        if address is None:
-            continue
         print("go 0x%08X" % address)
-        print_runs()
+        runs = []
+        for written in sorted(memory):
+            if runs and runs[-1][0] + runs[-1][1] == written:
+                runs[-1][1] += 1
+            else:
+                runs.append([written, 1])
+        for start, length in runs:
+            print("0x%08X %d" % (start, length))
         sys.stdout.flush()
