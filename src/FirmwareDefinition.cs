@@ -30,7 +30,7 @@ public partial class FirmwareDefinition
         ConfigItems   = new FirmwareItem[1000];
         Registers     = new FirmwareRegister[256];
         HiddenRegisters = new FirmwareRegister[256];
-        Commands      = new FirmwareCommand[85];
+        Commands      = new FirmwareCommand[500];
         ConfigItemCount = 0;
         DataItemCount = 0;
         CurrentRegisterAddress = 0;
@@ -468,6 +468,10 @@ public partial class FirmwareDefinition
                         DataItems[DataParentIndex].Nodes.Add(DataItems[DataItemCount]);
 
                         DataItemCount += 1;
+                        if (DataItemCount >= 500)
+                        {
+                            throw new Exception("Number of data items exceeded the maximum allowed.");
+                        }
                     }
                     // data structure found
                     else if (cn.Name == "ConfigItem")
@@ -494,6 +498,10 @@ public partial class FirmwareDefinition
                         ConfigItems[ConfigParentIndex].Nodes.Add(ConfigItems[ConfigItemCount]);
 
                         ConfigItemCount += 1;
+                        if (ConfigItemCount >= 1000)
+                        {
+                            throw new Exception("Number of configuration items exceeded the maximum allowed.");
+                        }
                     }
                     // data structure found
                     else if (cn.Name == "Option")

@@ -281,6 +281,8 @@ public class FirmwareItem : TreeNode
 
     public void AddOption()
     {
+     if (OptionCount >= Options.Length)
+        throw new Exception("Number of options exceeded the maximum allowed.");
      Options[OptionCount] = new FirmwareOption();
      OptionCount +=1;
     }
@@ -314,6 +316,7 @@ public class FirmwareItem : TreeNode
        outval.IntData    = this.IntData;
        outval.StringData = this.StringData;
        outval.ParentIndex= this.ParentIndex;
+       outval._IsHiddenRegister = this._IsHiddenRegister;
        System.Array.Copy(this.Options, outval.Options, this.Options.Length);
        outval.OptionCount    = this.OptionCount;
        outval.OptionSelection= this.OptionSelection;
@@ -343,11 +346,11 @@ public class FirmwareItem : TreeNode
 			  {
 					tmp = this.GetBaseText() + " (" + this.GetStringData() + ")";
 			  }
+        }
 
            // only update the text when it actually changes
            if (this.Text != tmp)
               this.Text = tmp;
-        }
     }
 
     //

@@ -153,89 +153,95 @@ class STM32Programmer : SerialPort
             return 10; // can't open file
         }
 
-        line = hexFile.ReadLine();
-        ExtendedAddress = 0x00000000;
-
-        while (line != null)
+        try
         {
-            entry = new HexEntry();
-            entry.RecordLength = Convert.ToByte((line.Substring(1, 2)), 16);
-            entry.Address = (uint)(Convert.ToUInt16(line.Substring(3, 4), 16));
-            entry.RecordType = Convert.ToByte((line.Substring(7, 2)), 16);
-            for (i = 0; i < entry.RecordLength; i++)
-            {
-                // A record with RecordLength 0 reads no data bytes, and its checksum sits at
-                // offset 9. A short or non-hex line throws here, and the exception is not caught
-                // inside LoadFirmware.
-                entry.data[i] = Convert.ToByte((line.Substring((i * 2) + 9, 2)), 16);
-            }
-            // The checksum is stored but never compared against the record contents.
-            entry.Checksum = Convert.ToByte((line.Substring((entry.RecordLength * 2) + 9, 2)), 16);
-            // OR works only because the extended value's low 16 bits are always zero, so the two
-            // halves never overlap.
-            entry.Address |= ExtendedAddress;
+            line = hexFile.ReadLine();
+            ExtendedAddress = 0x00000000;
 
-            // save the address where the application program is stored, so can jump to program later
-            if ((first == 0) && (entry.RecordType == 0))
+            while (line != null)
             {
-                program_start_address = entry.Address;
-                first = 1; // don't do this logic a 2nd time
-            }
-
-            if (HexEntryCount > 0)
-            {
-                lastEntry = HexEntries[HexEntryCount - 1];
-
-                // if certain conditions are true, can just lump consecutive hex lines together
-                // This helps speed up programming the firmware
-                if ((lastEntry.RecordType == 0) && // last entry is data
-                    (entry.RecordType == 0) && // this entry is data
-                    (lastEntry.Address + lastEntry.RecordLength == entry.Address) && // this entry is consecutive to the last one
-                    ((lastEntry.RecordLength + entry.RecordLength) < 255)) // adding this record still doesn't exceed the max record length
+                entry = new HexEntry();
+                entry.RecordLength = Convert.ToByte((line.Substring(1, 2)), 16);
+                entry.Address = (uint)(Convert.ToUInt16(line.Substring(3, 4), 16));
+                entry.RecordType = Convert.ToByte((line.Substring(7, 2)), 16);
+                for (i = 0; i < entry.RecordLength; i++)
                 {
-                    for (i = 0; i < entry.RecordLength; i++)
-                    {
-                        // Appending relies on the data buffer being 255 bytes. The length check
-                        // above keeps the write index below that.
-                        lastEntry.data[lastEntry.RecordLength + i] = entry.data[i];
-                    }
-
-                    lastEntry.RecordLength = (byte)(lastEntry.RecordLength + entry.RecordLength);
+                    // A record with RecordLength 0 reads no data bytes, and its checksum sits at
+                    // offset 9. A short or non-hex line throws here, and the exception is not caught
+                    // inside LoadFirmware.
+                    entry.data[i] = Convert.ToByte((line.Substring((i * 2) + 9, 2)), 16);
                 }
-                else
+                // The checksum is stored but never compared against the record contents.
+                entry.Checksum = Convert.ToByte((line.Substring((entry.RecordLength * 2) + 9, 2)), 16);
+                // OR works only because the extended value's low 16 bits are always zero, so the two
+                // halves never overlap.
+                entry.Address |= ExtendedAddress;
+
+                // save the address where the application program is stored, so can jump to program later
+                if ((first == 0) && (entry.RecordType == 0))
                 {
-                    // HexEntries holds at most 10000 entries after merging. More distinct blocks
-                    // will overflow the array.
+                    program_start_address = entry.Address;
+                    first = 1; // don't do this logic a 2nd time
+                }
+
+                if (HexEntryCount > 0)
+                {
+                    lastEntry = HexEntries[HexEntryCount - 1];
+
+                    // if certain conditions are true, can just lump consecutive hex lines together
+                    // This helps speed up programming the firmware
+                    if ((lastEntry.RecordType == 0) && // last entry is data
+                        (entry.RecordType == 0) && // this entry is data
+                        (lastEntry.Address + lastEntry.RecordLength == entry.Address) && // this entry is consecutive to the last one
+                        ((lastEntry.RecordLength + entry.RecordLength) < 255)) // adding this record still doesn't exceed the max record length
+                    {
+                        for (i = 0; i < entry.RecordLength; i++)
+                        {
+                            // Appending relies on the data buffer being 255 bytes. The length check
+                            // above keeps the write index below that.
+                            lastEntry.data[lastEntry.RecordLength + i] = entry.data[i];
+                        }
+
+                        lastEntry.RecordLength = (byte)(lastEntry.RecordLength + entry.RecordLength);
+                    }
+                    else
+                    {
+                        // HexEntries holds at most 10000 entries after merging. More distinct blocks
+                        // will overflow the array.
+                        HexEntries[HexEntryCount] = entry;
+                        HexEntryCount++;
+                    }
+                }
+                else // no last entry to consider
+                {
                     HexEntries[HexEntryCount] = entry;
                     HexEntryCount++;
                 }
-            }
-            else // no last entry to consider
-            {
-                HexEntries[HexEntryCount] = entry;
-                HexEntryCount++;
-            }
 
-            // save extended hex record for future address computation
-            if (entry.RecordType == 0x04)
-            {
-                // Type-04 data holds the upper 16 bits of the address, big-endian. For example,
-                // data 08 00 gives ExtendedAddress 0x08000000, which is OR'd into every following
-                // record's 16-bit address.
-                ExtendedAddress = ((uint)(entry.data[0] << 24)) | ((uint)(entry.data[1] << 16));
-            }
+                // save extended hex record for future address computation
+                if (entry.RecordType == 0x04)
+                {
+                    // Type-04 data holds the upper 16 bits of the address, big-endian. For example,
+                    // data 08 00 gives ExtendedAddress 0x08000000, which is OR'd into every following
+                    // record's 16-bit address.
+                    ExtendedAddress = ((uint)(entry.data[0] << 24)) | ((uint)(entry.data[1] << 16));
+                }
 
-            if (entry.RecordType == 0x00)
-            {
-                // FirmwareSize counts only data records, so it is the divisor that makes progress
-                // reach 100 percent at the last data block.
-                FirmwareSize += entry.RecordLength;
-            }
+                if (entry.RecordType == 0x00)
+                {
+                    // FirmwareSize counts only data records, so it is the divisor that makes progress
+                    // reach 100 percent at the last data block.
+                    FirmwareSize += entry.RecordLength;
+                }
             
-            line = hexFile.ReadLine();
+                line = hexFile.ReadLine();
+            }
         }
-
-        hexFile.Close();
+        finally
+        {
+            // the file is released even when a line does not parse
+            hexFile.Close();
+        }
 
         raise_OnStatusChange("Firmware Loaded - Ready to Program.");
         return 1;

@@ -41,6 +41,7 @@ public class DataGraphDialogTests
         ((SaveFileDialog)Field(dialog, "saveFileDialog1")).FileName = log_path;
         Call(dialog, "startLoggingButton_Click");
         Call(dialog, "timer1_Tick");
+        tree.Nodes[0].Nodes[1].Checked = true;      // Accel Y, while logging
         Thread.Sleep(20);
         Call(dialog, "timer1_Tick");
         Call(dialog, "stopLoggingButton_Click");
@@ -54,5 +55,6 @@ public class DataGraphDialogTests
         string[] log = File.ReadAllLines(log_path);
         Assert.Equal("Time (s),Accel X,Sample count", log[0]);
         Assert.Equal(points[0].X + "," + points[0].Y + ",7", log[1]);
+        Assert.Equal(points[1].X + "," + points[1].Y + ",7", log[2]);
     }
 }

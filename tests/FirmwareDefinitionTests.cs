@@ -70,6 +70,13 @@ public class FirmwareDefinitionTests
         Assert.Equal(0, new FirmwareDefinition().XML_parse(path));
     }
 
+    static string WriteDefinition(string body)
+    {
+        string path = Path.GetTempFileName();
+        File.WriteAllText(path, "<WELROTIA_FIRMWARE name='a' description='b' id='1'>" + body + "</WELROTIA_FIRMWARE>");
+        return path;
+    }
+
     [Theory]
     [InlineData("<Register address='256'><Name>R</Name></Register>", "Invalid register address")]
     [InlineData("<ConfigItem><Name>C</Name></ConfigItem>", "<ConfigItem> tag parent")]
@@ -77,11 +84,26 @@ public class FirmwareDefinitionTests
     [InlineData("<DataGroup><Name>G</Name><DataItem><Name>D</Name><Color>red</Color></DataItem></DataGroup>", "Unknown tag")]
     public void ParseErrorsThrow(string body, string message)
     {
-        string path = Path.GetTempFileName();
-        File.WriteAllText(path, "<WELROTIA_FIRMWARE name='a' description='b' id='1'>" + body + "</WELROTIA_FIRMWARE>");
-
-        Exception ex = Assert.ThrowsAny<Exception>(() => new FirmwareDefinition().XML_parse(path));
+        Exception ex = Assert.ThrowsAny<Exception>(() => new FirmwareDefinition().XML_parse(WriteDefinition(body)));
         Assert.Contains(message, ex.Message);
+    }
+
+    [Fact]
+    public void CommandsLoadPastEightyFiveAndASeventeenthOptionIsRefused()
+    {
+        string commands = "";
+        string options = "";
+        for (int i = 0; i < 86; i++)
+            commands += "<Command><Name>C" + i + "</Name><Address>" + i + "</Address></Command>";
+        for (int i = 0; i < 17; i++)
+            options += "<Option><Name>O" + i + "</Name><Value>" + i + "</Value></Option>";
+        FirmwareDefinition firmware = new FirmwareDefinition();
+
+        Assert.Equal(1, firmware.XML_parse(WriteDefinition(commands)));
+        Assert.Equal(86u, firmware.GetCommandCount());
+        Assert.Equal("C85", firmware.GetCommandName(85));
+        Exception ex = Assert.ThrowsAny<Exception>(() => new FirmwareDefinition().XML_parse(WriteDefinition("<ConfigGroup><Name>G</Name><ConfigItem><Name>C</Name>" + options + "</ConfigItem></ConfigGroup>")));
+        Assert.Contains("Number of options exceeded", ex.Message);
     }
 
     [Fact]
@@ -110,6 +132,9 @@ public class FirmwareDefinitionTests
 
         Assert.Equal("(1) Output", firmware.GetConfigItem(1).Text);
         Assert.Equal("Settings", firmware.GetConfigItem(0).Text);
+        firmware.GetConfigItem(0).SetBaseText("Main");
+        firmware.GetConfigItem(0).SetTitle();
+        Assert.Equal("Main", firmware.GetConfigItem(0).Text);
         Assert.Equal("Accel X", firmware.GetDataItem(1).Text);
     }
 

@@ -454,6 +454,7 @@ namespace ElmeRio
             this.dataItemTreeView.Name = "dataItemTreeView";
             this.dataItemTreeView.Size = new System.Drawing.Size(350, 182);
             this.dataItemTreeView.TabIndex = 0;
+            this.dataItemTreeView.BeforeCheck += new System.Windows.Forms.TreeViewCancelEventHandler(this.dataItemTreeView_BeforeCheck);
             this.dataItemTreeView.AfterCheck += new System.Windows.Forms.TreeViewEventHandler(this.dataItemTreeView_AfterCheck);
             // 
             // tabPage3
@@ -767,6 +768,15 @@ namespace ElmeRio
         }
 
         /// <summary>
+        /// While logging, check marks stay as they are, so the curves keep the columns that the
+        /// log's header names.
+        /// </summary>
+        private void dataItemTreeView_BeforeCheck(object sender, TreeViewCancelEventArgs e)
+        {
+            e.Cancel = loggingEnabled;
+        }
+
+        /// <summary>
         /// Any change to a check mark rebuilds every curve from the current check state.
         /// </summary>
         private void dataItemTreeView_AfterCheck(object sender, TreeViewEventArgs e)
@@ -910,11 +920,12 @@ namespace ElmeRio
             try
             {
                 // StreamWriter with only a path overwrites any existing file. If the open fails,
-                // the method returns and logging stays off.
+                // the reason is shown, the method returns and logging stays off.
                 logFile = new StreamWriter(saveFileDialog1.FileName);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
                 return;
             }
 
