@@ -13,7 +13,7 @@ public class FirmwareDefinitionTests
         return firmware;
     }
 
-    static uint FloatBits(float value)
+    public static uint FloatBits(float value)
     {
         return BitConverter.ToUInt32(BitConverter.GetBytes(value), 0);
     }

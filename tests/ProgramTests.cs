@@ -29,7 +29,7 @@ public class ProgramTests
     public void BatchPacketUpdatesRegistersAndItems()
     {
         FirmwareDefinition firmware = FirmwareDefinitionTests.LoadExample();
-        byte[] packet = Packet(16, 0, 0x0001FFFF, BitConverter.ToUInt32(BitConverter.GetBytes(2.5f), 0), 42);
+        byte[] packet = Packet(16, 0, 0x0001FFFF, FirmwareDefinitionTests.FloatBits(2.5f), 42);
         MemoryStream stream = new MemoryStream();
         stream.Write(new byte[] { 0x00, (byte)'s', (byte)'s' }, 0, 3);    // noise before the packet
         stream.Write(packet, 0, packet.Length);
