@@ -63,7 +63,7 @@ namespace ElmeRio
             reader.Start();
 
             dialog = new DataGraphDialog();
-            dialog.SetFirmwarmwareReference(firmware);
+            dialog.SetFirmwareReference(firmware);
             Application.Run(dialog);
             return 0;
         }

@@ -25,7 +25,7 @@ public class DataGraphDialogTests
         FirmwareDefinition firmware = FirmwareDefinitionTests.LoadExample();
         DataGraphDialog dialog = new DataGraphDialog();
         string log_path = Path.GetTempFileName();
-        dialog.SetFirmwarmwareReference(firmware);
+        dialog.SetFirmwareReference(firmware);
         TreeView tree = (TreeView)Field(dialog, "dataItemTreeView");
         GraphPane pane = ((ZedGraphControl)Field(dialog, "graphControl")).GraphPane;
 

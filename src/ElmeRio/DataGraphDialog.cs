@@ -261,7 +261,7 @@ namespace ElmeRio
             RefreshGraph();
         }
 
-        public void SetFirmwarmwareReference(FirmwareDefinition firmware)
+        public void SetFirmwareReference(FirmwareDefinition firmware)
         {
             this.firmware = firmware;
             
