@@ -72,24 +72,23 @@ class STM32Programmer : SerialPort
         HexEntries = new HexEntry[10000];
         HexEntryCount = 0;
         FirmwareSize = 0;
-        HexEntryCount = 0;
     }
 
-    protected void raise_OnProgressUpdate(int value0)
+    protected void RaiseProgressUpdate(int progress)
     {
         FirmwareProgressEventHandler handler = OnProgressUpdate;
         if (handler != null)
         {
-            handler(value0);
+            handler(progress);
         }
     }
 
-    protected void raise_OnStatusChange(string value0)
+    protected void RaiseStatusChange(string status)
     {
         FirmwareStatusEventHandler handler = OnStatusChange;
         if (handler != null)
         {
-            handler(value0);
+            handler(status);
         }
     }
 
@@ -101,7 +100,7 @@ class STM32Programmer : SerialPort
     /// <returns></returns>
     public int OpenPort(string port_name, int baud_rate)
     {
-        int retval = 1; ;
+        int retval = 1;
 
         BaudRate = baud_rate;
         // The bootloader link uses 8 data bits, even parity and one stop bit.
@@ -115,7 +114,7 @@ class STM32Programmer : SerialPort
         {
             this.Open();
         }
-        catch (System.Exception excpt)
+        catch (System.Exception)
         {
             // Return codes used throughout are 1 for success, 2 for transmit failure, 3 for port
             // open failure, 6 for read failure, 7 for verify mismatch, 9 for no connection ACK, 10
@@ -148,7 +147,7 @@ class STM32Programmer : SerialPort
         {
             hexFile = new StreamReader(hexFilePath);
         }
-        catch (System.Exception excpt)
+        catch (System.Exception)
         {
             return 10; // can't open file
         }
@@ -162,7 +161,7 @@ class STM32Programmer : SerialPort
             {
                 entry = new HexEntry();
                 entry.RecordLength = Convert.ToByte((line.Substring(1, 2)), 16);
-                entry.Address = (uint)(Convert.ToUInt16(line.Substring(3, 4), 16));
+                entry.Address = Convert.ToUInt16(line.Substring(3, 4), 16);
                 entry.RecordType = Convert.ToByte((line.Substring(7, 2)), 16);
                 for (i = 0; i < entry.RecordLength; i++)
                 {
@@ -243,7 +242,7 @@ class STM32Programmer : SerialPort
             hexFile.Close();
         }
 
-        raise_OnStatusChange("Firmware Loaded - Ready to Program.");
+        RaiseStatusChange("Firmware Loaded - Ready to Program.");
         return 1;
     }
 
@@ -261,27 +260,27 @@ class STM32Programmer : SerialPort
         int i;
 
         // send progressUpdate event
-        raise_OnProgressUpdate(0);
+        RaiseProgressUpdate(0);
 
-        raise_OnStatusChange("Connecting to bootloader");
+        RaiseStatusChange("Connecting to bootloader");
         status = Connect();
 
         if (status != 1)
         {
-            raise_OnStatusChange("Failed to connect to bootloader");
+            RaiseStatusChange("Failed to connect to bootloader");
             return status;
         }
 
-        raise_OnStatusChange("Erasing FLASH data");
+        RaiseStatusChange("Erasing FLASH data");
         status = GlobalErase();
 
         if (status != 1)
         {
-            raise_OnStatusChange("Failed to clear FLASH data");
+            RaiseStatusChange("Failed to clear FLASH data");
             return Cleanup(status);
         }
 
-        raise_OnStatusChange("Writing program to FLASH and verifying");
+        RaiseStatusChange("Writing program to FLASH and verifying");
         offset = 0;
         percent = 0;
         percentLimit = 0;
@@ -326,15 +325,15 @@ class STM32Programmer : SerialPort
                 if ((percent - percentLimit) >= 1)
                 {
                     percentLimit = percent;
-                    raise_OnProgressUpdate((int)Math.Round(percent));
+                    RaiseProgressUpdate((int)Math.Round(percent));
                 }
             }
         }
         // Progress is forced to 100 here, because rounding and the 1-point threshold can leave the
         // last report below it.
-        raise_OnProgressUpdate(100);
+        RaiseProgressUpdate(100);
 
-        raise_OnStatusChange("Programming and Verification Complete");
+        RaiseStatusChange("Programming and Verification Complete");
 
 
         // A Go failure is reported as a status message, but the method still returns success,
@@ -343,7 +342,7 @@ class STM32Programmer : SerialPort
 
         if (status != 1)
         {
-            raise_OnStatusChange("... Failed to start program.");
+            RaiseStatusChange("... Failed to start program.");
         }
 
         return Cleanup(1);
@@ -365,7 +364,7 @@ class STM32Programmer : SerialPort
             this.Write(data_array, 0, count);
 
         }
-        catch (System.Exception excpt)
+        catch (System.Exception)
         {
             return 0;
         }
@@ -396,7 +395,7 @@ class STM32Programmer : SerialPort
                 bytes_read_so_far += nbytes;
             }
         }
-        catch (System.Exception excpt)
+        catch (System.Exception)
         {
             return 0;
         }
@@ -415,9 +414,8 @@ class STM32Programmer : SerialPort
 
         // Send the bootloader initialization byte
         data_array = new byte[1];
-        // The bootloader needs this 0x7F byte before it will take any command. The value 121 is
-        // 0x79, the acknowledgement byte.
-        data_array[0] = (byte)0x7F;
+        // The bootloader needs this 0x7F byte before it will take any command.
+        data_array[0] = 0x7F;
         bytes = TransmitBytes(data_array, 1);
         if (bytes != 1)
         {
@@ -431,7 +429,7 @@ class STM32Programmer : SerialPort
         }
 
         // Response has been received see if it is the ACK character
-        if (data_array[0] == 121)
+        if (data_array[0] == 0x79)
         {
             return 1;	// good
         }
@@ -632,7 +630,7 @@ class STM32Programmer : SerialPort
             return 11;	// received a NACK
         }
 
-        bytes = ReadBytes((byte[])data, bytes_to_read);
+        bytes = ReadBytes(data, bytes_to_read);
         if (bytes != bytes_to_read)
         {
             return 6;	// Byte read failed
