@@ -44,9 +44,7 @@ public partial class FirmwareDefinition
 			int outval;
          XmlDocument doc = null;
          XmlNodeList nodes_firmware = null;
-         Exception xml_parse_ex = null;
          XmlNode current_node = null;
-         Exception e = null;
 
 			// load XML file
 			doc = new XmlDocument();
@@ -58,12 +56,10 @@ public partial class FirmwareDefinition
 			}
 			catch(Exception ex)
 			{
-				xml_parse_ex = ex;
-				throw xml_parse_ex;
+				throw ex;
 			}
 			nodes_firmware = doc.GetElementsByTagName("WELROTIA_FIRMWARE");
-			int num = nodes_firmware.Count;
-			if(num != 1)
+			if(nodes_firmware.Count != 1)
 			{
 				// Didn't find the correct tag
 				outval = 0;
@@ -83,8 +79,7 @@ public partial class FirmwareDefinition
 				}
 				catch(Exception ex)
 				{
-					e = ex;
-					throw e;
+					throw ex;
 				}
 
 				// Recurse through all the firmware tags nodes
@@ -337,10 +332,6 @@ public partial class FirmwareDefinition
 
     private void ExtractXMLRecursive(XmlNode current_node)
     {
-        XmlNode cn;
-
-        var enumerator = current_node.GetEnumerator();
-
         string parent_name = null;
         string current_name = null;
         XmlNode cn_child = null;
@@ -362,16 +353,14 @@ public partial class FirmwareDefinition
             }
             else
             {
-                while(enumerator.MoveNext())
+                foreach (XmlNode cn in current_node)
                 {
-                    cn = enumerator.Current as XmlNode;
-
                     // data structure found
                     if (cn.Name == "ConfigGroup")
                     {
                         ConfigItems[ConfigItemCount] = new FirmwareItem();
 
-                        ConfigParentIndex = (uint)ConfigItemCount;
+                        ConfigParentIndex = ConfigItemCount;
                         ConfigItems[ConfigItemCount].SetParentIndex(ConfigParentIndex);
                         ConfigItems[ConfigItemCount].SetIsHidden(false);
                         ConfigItems[ConfigItemCount].Name = Convert.ToString(ConfigItemCount);
@@ -387,11 +376,10 @@ public partial class FirmwareDefinition
                     if (cn.Name == "HiddenConfigGroup")
                     {
                         ConfigItems[ConfigItemCount] = new FirmwareItem();
-                        ConfigParentIndex = (uint)ConfigItemCount;
+                        ConfigParentIndex = ConfigItemCount;
                         ConfigItems[ConfigItemCount].SetParentIndex(ConfigParentIndex);
                         ConfigItems[ConfigItemCount].SetIsHidden(true);
-                        Color hg = Color.DarkSlateGray;
-                        ConfigItems[ConfigItemCount].ForeColor = hg;
+                        ConfigItems[ConfigItemCount].ForeColor = Color.DarkSlateGray;
                         ConfigItems[ConfigItemCount].Name = Convert.ToString(ConfigItemCount);
 
                         ConfigItemCount += 1;
@@ -405,7 +393,7 @@ public partial class FirmwareDefinition
                     else if (cn.Name == "DataGroup")
                     {
                         DataItems[DataItemCount] = new FirmwareItem();
-                        DataParentIndex = (uint)DataItemCount;
+                        DataParentIndex = DataItemCount;
                         DataItems[DataItemCount].SetParentIndex(DataParentIndex);
                         DataItems[DataItemCount].Name = Convert.ToString(DataItemCount);
 
@@ -487,8 +475,7 @@ public partial class FirmwareDefinition
                         if (current_node.Name == "HiddenConfigGroup")
                         {
                             ConfigItems[ConfigItemCount].SetIsHidden(true);
-                            Color hhg = Color.DarkSlateGray;
-                            ConfigItems[ConfigItemCount].ForeColor = hhg;
+                            ConfigItems[ConfigItemCount].ForeColor = Color.DarkSlateGray;
                         }
                         else
                         {
@@ -638,8 +625,7 @@ public partial class FirmwareDefinition
         {
             try
             {
-                uint varu = uint.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
-                firmware_item.SetAddress(varu);
+                firmware_item.SetAddress(uint.Parse(value, System.Globalization.CultureInfo.InvariantCulture));
             }
             catch(Exception)
             {
@@ -650,8 +636,7 @@ public partial class FirmwareDefinition
         {
             try
             {
-                uint varu = uint.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
-                firmware_item.SetBits(varu);
+                firmware_item.SetBits(uint.Parse(value, System.Globalization.CultureInfo.InvariantCulture));
             }
             catch(Exception)
             {
@@ -662,8 +647,7 @@ public partial class FirmwareDefinition
         {
             try
             {
-                uint varu = uint.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
-                firmware_item.SetStart(varu);
+                firmware_item.SetStart(uint.Parse(value, System.Globalization.CultureInfo.InvariantCulture));
             }
             catch(Exception)
             {
@@ -678,8 +662,7 @@ public partial class FirmwareDefinition
         {
             try
             {
-                float varf = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
-                firmware_item.SetMin(varf);
+                firmware_item.SetMin(float.Parse(value, System.Globalization.CultureInfo.InvariantCulture));
             }
             catch(Exception)
             {
@@ -690,8 +673,7 @@ public partial class FirmwareDefinition
         {
             try
             {
-                float varf = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
-                firmware_item.SetMax(varf);
+                firmware_item.SetMax(float.Parse(value, System.Globalization.CultureInfo.InvariantCulture));
             }
             catch(Exception)
             {
@@ -702,8 +684,7 @@ public partial class FirmwareDefinition
         {
             try
             {
-                float varf = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
-                firmware_item.SetScaleFactor(varf);
+                firmware_item.SetScaleFactor(float.Parse(value, System.Globalization.CultureInfo.InvariantCulture));
             }
             catch(Exception)
             {
