@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using System.Runtime.InteropServices;
 
 public class FirmwareItem : TreeNode
 {
@@ -15,7 +14,6 @@ public class FirmwareItem : TreeNode
     private float  Max;
     private float  ScaleFactor;
     private float  FloatData;
-    [MarshalAs(UnmanagedType.U1)]
     private bool   BinaryData;
     private uint   UIntData;
     private int    IntData;
@@ -171,7 +169,7 @@ public class FirmwareItem : TreeNode
     }
 
 
-    //########### GroupIndex ####################
+    //########### ParentIndex ####################
     public uint GetParentIndex()
     {
         uint outval = ParentIndex;
