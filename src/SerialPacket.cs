@@ -73,13 +73,13 @@ class SerialPacket
 	{
 		get
 		{
-			int outval;
+			bool outval;
 			if((_PacketDescriptor & 0x40) > 0)
-				outval = 1;
+				outval = true;
 			else
-				outval = 0;
+				outval = false;
 
-			return ((0 == outval) ? false : true);
+			return outval;
 		}
 
 		set
@@ -201,7 +201,7 @@ class SerialPacket
 			else if ((HasData == true) && (IsBatch == false))
 			{
 				// only sending a single item
-				outval = (byte)4;
+				outval = 4;
 			}
 			else
 			{
@@ -251,7 +251,7 @@ class SerialPacket
 
 		for (int i = 0; i < DataLength; i++)
 		{
-			csum += (byte)Data[i];
+			csum += Data[i];
 		}
 
 		_Checksum = csum;
