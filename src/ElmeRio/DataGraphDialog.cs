@@ -705,7 +705,7 @@ namespace ElmeRio
             this.MinimumSize = new System.Drawing.Size(370, 243);
             this.Name = "DataGraphDialog";
             this.Text = "Data Graph";
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.DataGraphDialog_FormClosing_1);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.DataGraphDialog_FormClosing);
             this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.DataGraphDialog_FormClosed);
             this.Load += new System.EventHandler(this.DataGraphDialog_Load);
             this.Resize += new System.EventHandler(this.DataGraphDialog_Resize);
@@ -961,7 +961,7 @@ namespace ElmeRio
         /// <summary>
         /// Closing the writer here flushes buffered rows before the form goes away.
         /// </summary>
-        private void DataGraphDialog_FormClosing_1(object sender, FormClosingEventArgs e)
+        private void DataGraphDialog_FormClosing(object sender, FormClosingEventArgs e)
         {
             if (logFile != null)
             {
